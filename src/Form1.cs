@@ -18,6 +18,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 
+[assembly: XmlConfigurator]
+
 namespace QuadeRo
 {
     public partial class Form1 : Form

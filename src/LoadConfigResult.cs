@@ -1,0 +1,9 @@
+namespace QuadeRo
+{
+    public enum LoadConfigResult
+    {
+        DeviceRegistered,
+        DeviceNotRegistered,
+        ConfigNotObtained
+    }
+}
