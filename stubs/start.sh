@@ -3,7 +3,7 @@
 # SIGNAGE_ADDRESS, default http://127.0.0.1:5080/; devices in stubs/SignageServer/devices.json),
 # points the built QuadeRo.exe.config's SignupUrl and ConfigUrl at it, runs QuadeRo.exe under Mono
 # and stops the server when the program ends. Arguments KEY=VALUE set further appSettings of the
-# built config, e.g. ShowDevTools=1. Needs a display: xvfb-run -a stubs/start.sh
+# built config for this start, e.g. ShowDevTools=1. Needs a display: xvfb-run -a stubs/start.sh
 set -e
 cd "$(dirname "$0")/.."
 address=${SIGNAGE_ADDRESS:-http://127.0.0.1:5080/}
@@ -13,6 +13,7 @@ mono stubs/SignageServer/bin/Debug/net48/SignageServer.exe "$address" stubs/Sign
 server=$!
 trap 'kill $server' EXIT
 config=src/bin/Debug/net48/QuadeRo.exe.config
+cp src/App.config "$config"
 for setting in "SignupUrl=${address}api/screen/devicesignup" "ConfigUrl=${address}api/screen/{0}/DeviceConfig" "$@"; do
   sed -i "s|key=\"${setting%%=*}\" value=\"[^\"]*\"|key=\"${setting%%=*}\" value=\"${setting#*=}\"|" "$config"
 done
