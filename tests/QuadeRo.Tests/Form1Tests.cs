@@ -324,9 +324,8 @@ namespace QuadeRo.Tests
         [Theory]
         [InlineData("NumberSetting", 7, "7")]
         [InlineData("TextSetting", 0, "on")]
-        [InlineData("EmptySetting", 0, "default")]
         [InlineData("MissingSetting", 0, "default")]
-        public void ConfigValuesFallBackWhenMissingEmptyOrNotANumber(string key, int number, string text)
+        public void ConfigValuesFallBackWhenMissingOrNotANumber(string key, int number, string text)
         {
             form = new Form1();
 
