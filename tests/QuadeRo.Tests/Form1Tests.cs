@@ -236,7 +236,7 @@ namespace QuadeRo.Tests
             finally
             {
                 closer.Dispose();
-                Registry.CurrentUser.DeleteSubKeyTree("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", false);
+                Registry.CurrentUser.DeleteSubKeyTree(RunKey, false);
             }
         }
 
