@@ -83,7 +83,7 @@ namespace QuadeRo.Tests
                 args.Select(a => a.GetType()).ToArray(), null).Invoke(target, args);
         }
 
-        private static void Tick(Form1 form, string handler)
+        private static void Raise(Form1 form, string handler)
         {
             form.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
         }
@@ -181,12 +181,12 @@ namespace QuadeRo.Tests
             Open();
 
             Answerer.Set("DeviceConfig", 200, Page.Replace("pages.test/a", "pages.test/b"));
-            Tick(form, "timerGetRemoteSettings_Tick");
+            Raise(form, "timerGetRemoteSettings_Tick");
             Assert.Equal("http://pages.test/b", Browser.Address);
             Assert.Equal(0, Member(Browser, "reloadCount"));
 
             Answerer.Set("DeviceConfig", 200, Page.Replace("pages.test/a", "pages.test/b").Replace("\"1\"", "\"2\""));
-            Tick(form, "timerGetRemoteSettings_Tick");
+            Raise(form, "timerGetRemoteSettings_Tick");
             Assert.Equal(1, Member(Browser, "reloadCount"));
         }
 
@@ -197,7 +197,7 @@ namespace QuadeRo.Tests
             var panelInfo = (Panel)Member(form, "panelInfo");
             form.GetType().GetField("lastMouseMoveTicks", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, Environment.TickCount - 5100);
 
-            Tick(form, "timerMouseMove_Tick");
+            Raise(form, "timerMouseMove_Tick");
             Assert.False(panelInfo.Visible);
 
             Thread.Sleep(350);
@@ -221,13 +221,13 @@ namespace QuadeRo.Tests
             closer.Start();
             try
             {
-                Tick(form, "labelToggleAutostart_Click");
+                Raise(form, "labelToggleAutostart_Click");
                 using (var key = Registry.CurrentUser.OpenSubKey(RunKey))
                 {
                     Assert.Equal(Application.ExecutablePath, key.GetValue("Nastenka.app"));
                 }
 
-                Tick(form, "labelToggleAutostart_Click");
+                Raise(form, "labelToggleAutostart_Click");
                 using (var key = Registry.CurrentUser.OpenSubKey(RunKey))
                 {
                     Assert.Null(key.GetValue("Nastenka.app"));
@@ -248,7 +248,7 @@ namespace QuadeRo.Tests
             Open();
             Assert.Equal("OLD111", Text("labelMainMsg"));
 
-            Tick(form, "labelDisconnect_Click");
+            Raise(form, "labelDisconnect_Click");
 
             Assert.Equal("NEW222", Text("labelMainMsg"));
             Assert.Equal("device-2", StoredCode("DeviceCode"));
