@@ -236,7 +236,10 @@ namespace QuadeRo.Tests
             finally
             {
                 closer.Dispose();
-                Registry.CurrentUser.DeleteSubKeyTree(RunKey, false);
+                using (var key = Registry.CurrentUser.OpenSubKey(RunKey, true))
+                {
+                    key.DeleteValue("Nastenka.app", false);
+                }
             }
         }
 
