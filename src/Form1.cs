@@ -780,7 +780,7 @@ namespace QuadeRo
         /// </summary>
         private void labelToggleAutostart_Click(object sender, EventArgs e)
         {
-            var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+            using (var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true))
             if (key != null)
             {
                 if (string.IsNullOrEmpty(key.GetValue(MyProductName, string.Empty).ToString()))
