@@ -312,7 +312,7 @@ namespace QuadeRo
                                 foundWidget = true;
                                 chromeWidgetMessageInterceptor = new ChromeWidgetMessageInterceptor(handle);
 
-                                chromeWidgetMessageInterceptor.MouseMove += OnBrowserMoveMove;
+                                chromeWidgetMessageInterceptor.MouseMove += OnBrowserMouseMove;
                             }
                             else
                             {
@@ -370,7 +370,7 @@ namespace QuadeRo
         /// <summary>
         /// Fed by both the application message filter and the Chromium widget interceptor.
         /// </summary>
-        public void OnBrowserMoveMove(object sender, EventArgs e)
+        public void OnBrowserMouseMove(object sender, EventArgs e)
         {
             MouseMoved();
             if (MouseMoveExceededThreshold())

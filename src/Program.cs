@@ -19,7 +19,7 @@ namespace QuadeRo
             Form1 form1 = new Form1();
 
             // Routes the filter's static event to this form's cursor logic.
-            MouseMessageFilter.MouseMove += new MouseEventHandler(form1.OnBrowserMoveMove);
+            MouseMessageFilter.MouseMove += new MouseEventHandler(form1.OnBrowserMouseMove);
 
             Application.Run(form1);
         }

@@ -203,10 +203,10 @@ namespace QuadeRo.Tests
             Thread.Sleep(350);
             for (int i = 0; i < 5; i++)
             {
-                form.OnBrowserMoveMove(null, EventArgs.Empty);
+                form.OnBrowserMouseMove(null, EventArgs.Empty);
             }
             Assert.False(panelInfo.Visible);
-            form.OnBrowserMoveMove(null, EventArgs.Empty);
+            form.OnBrowserMouseMove(null, EventArgs.Empty);
             Assert.True(panelInfo.Visible);
         }
 
