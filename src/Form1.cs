@@ -296,7 +296,7 @@ namespace QuadeRo
         /// </summary>
         private void SetupChromeWidgetMessageInterceptor()
         {
-            var task = Task.Factory.StartNew(() =>
+            Task.Factory.StartNew(() =>
             {
                 try
                 {
